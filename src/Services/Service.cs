@@ -122,7 +122,7 @@ namespace Jaltazo.GstarCAD.Managed.Services
                     }
                     catch (Exception ex)
                     {
-                        System.Windows.MessageBox.Show(ex.ToString());
+                        MessageBox.Show(ex.ToString());
 
                         return null;
                     }
