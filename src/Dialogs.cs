@@ -6,7 +6,7 @@ namespace Jaltazo.GstarCAD.Managed
 {
     public class ColorSettings : Form
     {
-        public readonly ComboBox Mode = new() { Dock = DockStyle.Top, DropDownStyle = ComboBoxStyle.DropDownList };
+        public readonly ComboBox Mode = new() { DropDownStyle = ComboBoxStyle.DropDownList };
 
         public ColorSettings()
         {
@@ -22,7 +22,7 @@ namespace Jaltazo.GstarCAD.Managed
 
     public class DensitySettings : Form
     {
-        public readonly TrackBar Percent = new() { Dock = DockStyle.Top, Minimum = 1, Maximum = 100 };
+        public readonly TrackBar Percent = new() { Minimum = 1, Maximum = 100 };
 
         public DensitySettings()
         {
@@ -57,7 +57,7 @@ namespace Jaltazo.GstarCAD.Managed
         protected NumericUpDown Field(string label, double value)
         {
             fields.Controls.Add(new Label { Text = label, AutoSize = true });
-            var field = new NumericUpDown { Minimum = -1000000000, Maximum = 1000000000, DecimalPlaces = 3, Value = (decimal)value };
+            var field = new NumericUpDown { Minimum = -1e9m, Maximum = 1e9m, DecimalPlaces = 3, Value = (decimal)value };
             fields.Controls.Add(field);
             return field;
         }

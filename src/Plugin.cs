@@ -40,6 +40,6 @@ namespace Jaltazo.GstarCAD.Managed
 
         static T Reuse<T>(T? form) where T : Form, new() => form == null || form.IsDisposed ? new T() : form;
 
-        static bool IsOpen(Form? form) => form != null && !form.IsDisposed && form.Visible;
+        static bool IsOpen(Form? form) => form?.Visible == true;
     }
 }

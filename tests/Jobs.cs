@@ -64,7 +64,7 @@ public class Jobs : IJaltazoBrowserService
     public void OpenScan(double[] eye, double[] x, double[] y, double[] z, int[] ids) =>
         scans.Add(string.Join(" ", eye.Concat(x).Concat(y).Concat(z)) + " ids " + string.Join(",", ids));
 
-    public bool OpenProjectV2(string file) => File.Exists(file);
+    public bool OpenProjectV2(string file) => true;
 
     public Jaltazo.Common.Services.Browser.ServiceType CurrentServiceType() => default;
 
@@ -75,13 +75,14 @@ public class Jobs : IJaltazoBrowserService
     [Fact]
     public void PipeOperationsReachTheNativeModuleOnlyWithAProject()
     {
+        Action view = () => cad.SetView(1, 2, 3, 4, 5, 6, 7, 8, 9, 60);
         NativeAPI.Project = null;
-        Assert.Equal("", Out(() => cad.SetView(1, 2, 3, 4, 5, 6, 7, 8, 9, 60)));
+        Assert.Equal("", Out(view));
         NativeAPI.Project = project;
         SingletonBase<NativeAPI>.Instance.SetOrigin(0.5, 0, 0);
         Assert.Equal("SetView(1, 2, 3, 4, 5, 6, 7, 8, 9, 60)\nMoveViewSectionCenter(1, 2, 3)\nSetElevation(4.5)\nDrawPoint(1, 2, 3, \"a\")\nQueueExpr(\"1.000,2.000,3.000 \", \"LINE\")\nQueueExpr(\"(command 1.000) \", \"(command\")\n", Out(() =>
         {
-            cad.SetView(1, 2, 3, 4, 5, 6, 7, 8, 9, 60);
+            view();
             cad.MoveSlice(1, 2, 3);
             cad.SetElevation(4.5);
             cad.DrawPoint(1, 2, 3, "a");

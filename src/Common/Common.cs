@@ -62,7 +62,7 @@ namespace Jaltazo.Common
         static readonly Dictionary<uint, string> strings = new()
         {
             [1110] = "The project's panorama page was not found.",
-            [1111] = "The Jaltazo {0} is not installed. Download it from the Jaltazo website.",
+            [1111] = "The Jaltazo {0} is not installed: get it from the Jaltazo website.",
             [1353] = "The link to the Jaltazo Browser could not be started.",
         };
 

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 using Jaltazo.Common.Win32;
@@ -40,9 +39,11 @@ namespace Jaltazo.Common.GUI
         {
             Text = title;
             TopMost = topMost;
-            ClientSize = new Size(320, 60);
-            Controls.Add(new ProgressBar { Dock = DockStyle.Bottom, Style = marquee ? ProgressBarStyle.Marquee : ProgressBarStyle.Blocks });
+            var bar = new ProgressBar { Dock = DockStyle.Bottom };
+            Controls.Add(bar);
             Controls.Add(new Label { Dock = DockStyle.Fill, Text = text });
+            // Set on the dialog's thread, where the marquee's timer must run.
+            Load += (s, e) => bar.Style = marquee ? ProgressBarStyle.Marquee : ProgressBarStyle.Blocks;
             Shown += (s, e) =>
             {
                 if (ended)

@@ -9,7 +9,7 @@ namespace Jaltazo.Krpano
     public static class Engine
     {
         public static string GetHtmlPath(string project) =>
-            Path.Combine(Path.GetDirectoryName(Path.GetFullPath(project))!, "krpano", "tour.html");
+            Path.Combine(Path.GetDirectoryName(project)!, "krpano", "tour.html");
 
         public static void CopyKrpanoFiles(string krpanoDir)
         {

@@ -41,7 +41,7 @@ namespace GstarCAD
             using var shown = new ManualResetEventSlim();
             var ui = new Thread(() =>
             {
-                Window = new Form { Text = "GstarCAD" };
+                Window = new Form { Text = "GstarCAD", Width = 1024, Height = 700 };
                 Window.Shown += (s, e) => shown.Set();
                 Application.Run(Window);
                 Environment.Exit(0);

@@ -17,7 +17,7 @@ namespace Gssoft.Gscad.Windows
 
         public PaletteSet(string name) => window.Text = name;
 
-        public Size MinimumSize { get => window.MinimumSize; set => window.MinimumSize = value; }
+        public Size MinimumSize { set => window.MinimumSize = value; }
 
         public bool KeepFocus { get; set; }
 
@@ -37,7 +37,7 @@ namespace Gssoft.Gscad.Windows
             set
             {
                 var owner = Host.Window.Bounds;
-                window.Location = new Point(Dock == DockSides.Right ? owner.Right : owner.Left - window.Width, owner.Top);
+                window.Location = new Point(Dock == DockSides.Right ? owner.Right - window.Width : owner.Left, owner.Top);
                 window.Owner = Host.Window;
                 window.Visible = value;
             }

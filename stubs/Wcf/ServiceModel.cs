@@ -1,4 +1,4 @@
-// Stand-in for WCF's named-pipe client, and the pipe transport of both sides (BinaryFormatter calls).
+// Stand-in for WCF's named-pipe client, and the pipe transport of both sides.
 using System;
 using System.IO;
 using System.IO.Pipes;
@@ -68,12 +68,15 @@ namespace System.ServiceModel
 
         public static void Serve(Type contract, object instance, Uri address)
         {
+            NamedPipeServerStream Listen() => new(Name(address), PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances);
+            var listening = Listen();
             new Thread(() =>
             {
                 while (true)
                 {
-                    var pipe = new NamedPipeServerStream(Name(address), PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances);
+                    var pipe = listening;
                     pipe.WaitForConnection();
+                    listening = Listen();
                     ThreadPool.QueueUserWorkItem(_ => Answer(pipe, contract, instance));
                 }
             }) { IsBackground = true }.Start();
