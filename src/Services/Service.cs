@@ -147,6 +147,7 @@ namespace Jaltazo.GstarCAD.Managed.Services
             }
             catch (Exception)
             {
+                return null;
             }
 
             return service;
