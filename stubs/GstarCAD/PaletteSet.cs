@@ -7,7 +7,7 @@ using GstarCAD;
 namespace Gssoft.Gscad.Windows
 {
     [Flags]
-    public enum DockSides { None = 0, Left = 1, Right = 2, Top = 4, Bottom = 8 }
+    public enum DockSides { Left = 1, Right = 2 }
 
     public class ContextMenuExtension { }
 
@@ -33,7 +33,6 @@ namespace Gssoft.Gscad.Windows
 
         public bool Visible
         {
-            get => window.Visible;
             set
             {
                 var owner = Host.Window.Bounds;
