@@ -40,20 +40,20 @@ namespace Jaltazo.GstarCAD.Managed
                 MessageBox.Show(SingletonBase<Localization>.Instance.GetString(1110u), "Jaltazo Browser", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            var uba = Service.CallBrowser(project, pano, true);
-            if (uba == null)
+            var browser = Service.CallBrowser(project, pano, true);
+            if (browser == null)
             {
                 return;
             }
-            var res = SingletonBase<NativeAPI>.Instance.GetScanId();
+            var scanId = SingletonBase<NativeAPI>.Instance.GetScanId();
             var x = 0.0;
             var y = 0.0;
             var z = 0.0;
             // A negative scan id skips the lookup and opens at the origin with that id. A failed
             // lookup for a non-negative id opens nothing.
-            if (res >= 0)
+            if (scanId >= 0)
             {
-                if (JaltazoNative.Instance.GetScanPos((int)res, ref x, ref y, ref z) != 1)
+                if (JaltazoNative.Instance.GetScanPos((int)scanId, ref x, ref y, ref z) != 1)
                 {
                     return;
                 }
@@ -61,17 +61,17 @@ namespace Jaltazo.GstarCAD.Managed
             List<double> xs = new List<double>();
             List<double> ys = new List<double>();
             List<double> zs = new List<double>();
-            List<double> c1 = new List<double>();
+            List<double> eye = new List<double>();
             List<int> ids = new List<int>();
             xs.Add(x);
             ys.Add(y);
             zs.Add(z);
             // The centre sent to the browser is the scan position itself.
-            c1.Add(x);
-            c1.Add(y);
-            c1.Add(z);
-            ids.Add((int)res);
-            uba.OpenScan(c1.ToArray(), xs.ToArray(), ys.ToArray(), zs.ToArray(), ids.ToArray());
+            eye.Add(x);
+            eye.Add(y);
+            eye.Add(z);
+            ids.Add((int)scanId);
+            browser.OpenScan(eye.ToArray(), xs.ToArray(), ys.ToArray(), zs.ToArray(), ids.ToArray());
         }
         public void JALTAZO_UPDATE_COLOR_SETTINGS()
         {
@@ -210,8 +210,8 @@ namespace Jaltazo.GstarCAD.Managed
                     MessageBox.Show(SingletonBase<Localization>.Instance.GetString(1110u), "Jaltazo Browser", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
-                var uba = Service.CallBrowser(project, pano, true);
-                if (uba == null)
+                var browser = Service.CallBrowser(project, pano, true);
+                if (browser == null)
                 {
                     return;
                 }
@@ -245,11 +245,11 @@ namespace Jaltazo.GstarCAD.Managed
                 }
                 // The centre is the caller's point, not a scan position, unlike the double-click
                 // handler where both are the same.
-                List<double> c1 = new List<double>();
-                c1.Add(x);
-                c1.Add(y);
-                c1.Add(z);                
-                uba.OpenScan(c1.ToArray(), xs.ToArray(), ys.ToArray(), zs.ToArray(), ids.ToArray());
+                List<double> eye = new List<double>();
+                eye.Add(x);
+                eye.Add(y);
+                eye.Add(z);                
+                browser.OpenScan(eye.ToArray(), xs.ToArray(), ys.ToArray(), zs.ToArray(), ids.ToArray());
             }
             catch(Exception e)
             {
