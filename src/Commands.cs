@@ -111,7 +111,7 @@ namespace Jaltazo.GstarCAD.Managed
         }
         public void JALTAZO_UPDATE_DENSITY_SETTINGS()
         {
-            if (Plugin.Instance.isDensitySettingsOpen())
+            if (Plugin.Instance.IsDensitySettingsOpen())
             {
                 Plugin.Instance.DensitySettings.LoadVals();
             }

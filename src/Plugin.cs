@@ -29,7 +29,7 @@ namespace Jaltazo.GstarCAD.Managed
 
         public bool IsColorSettingsOpen() => IsOpen(colorSettings);
 
-        public bool isDensitySettingsOpen() => IsOpen(densitySettings);
+        public bool IsDensitySettingsOpen() => IsOpen(densitySettings);
 
         public void CloseAll()
         {
