@@ -47,7 +47,7 @@ namespace Jaltazo.GstarCAD.Managed.Services
 
                         SingletonBase<ExceptionLogger>.Instance.Log(ex);
                     }
-                }); ;
+                });
             }
             catch (Exception ex)
             {
