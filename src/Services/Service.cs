@@ -2,7 +2,6 @@ using CoreWCF.Configuration;
 using Microsoft.AspNetCore;
 using Microsoft.AspNetCore.Hosting;
 using System;
-using System.IO;
 using System.ServiceModel;
 using System.Threading;
 using System.Threading.Tasks;
@@ -67,8 +66,6 @@ namespace Jaltazo.GstarCAD.Managed.Services
 
         public static IJaltazoBrowserService? CallBrowser(string project, string panoDir, bool promptForDownload)
         {
-            string start = Path.Combine(panoDir, "tour.html");
-
             if (IsBrowserProcessRunning() == false)
             {
                 if (Helpers.BrowserExist())
